@@ -1,0 +1,34 @@
+using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Views;
+using Google.Android.Material.BottomNavigation;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xamarin.Forms.Platform.Android.AppCompat;
+
+namespace ZendaRix.Droid
+{
+    public class EnhancedTabbedPageRenderer : TabbedPageRenderer
+    {
+        private BottomNavigationView _bottomNavigationView;
+
+        public EnhancedTabbedPageRenderer(Context context) : base(context)
+        {
+
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            base.OnLayout(changed, l, t, r, b);
+            var myShape = new ShapeDrawable { Alpha = 178 };
+            myShape.Paint.Color = Xamarin.Forms.Color.FromHex("CDCDCD").ToAndroid();
+            myShape.Paint.SetStyle(Paint.Style.Fill);
+
+            // Apply shape drawable as background and add insets at the bottom for the line thickness.
+            LayerDrawable layerDrawable = new LayerDrawable(new Drawable[] { myShape });
+            layerDrawable.SetLayerInset(0, 0, 0, 0, _bottomNavigationView.Height - 2);
+            _bottomNavigationView.SetBackground(layerDrawable);
+        }
+    }
+}
