@@ -2,7 +2,7 @@ using ZendaRix.Object.CrossLatestVersionMivarel;
 using ZendaRix.Object.File;
 using ZendaRix.Object.Notification;
 using ZendaRix.Pages;
-using ColorAppli = ZendaRix.Object.Color;
+using ColorAppli = ZendaRix.ColorAppli;
 using PCLAppConfig;
 using System;
 using System.Collections.Generic;

@@ -526,6 +526,25 @@ namespace ZendaRix
 
         public static void RefreshSelectedItemInMaster(string itemRefresh)
         {
+            // Le menu n'existe pas encore tant que MainPage n'est pas construite
+            if (treeView == null)
+                return;
+
+            treeView.SelectedItem = FindNode(treeView.Nodes, itemRefresh);
+        }
+
+        private static TreeViewNode FindNode(IEnumerable<TreeViewNode> nodes, string text)
+        {
+            foreach (TreeViewNode node in nodes)
+            {
+                if (string.Equals(node.Content.ToString(), text, StringComparison.OrdinalIgnoreCase))
+                    return node;
+
+                var child = FindNode(node.ChildNodes, text);
+                if (child != null)
+                    return child;
+            }
+            return null;
         }
 
         public void Logout()

@@ -8,7 +8,6 @@ using System.Globalization;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Dynamique.Utilities;
 using ZendaRix.Object.Json.Sitefinity.Produits;
 
 namespace ZendaRix.Pages

@@ -2,7 +2,6 @@ namespace ZendaRix.Pages
 {
     using System;
     using ZendaRix.Object.Notifications;
-    using ZendaRix.Object.Securite;
     using Xamarin.Forms;
     using Xamarin.Forms.PlatformConfiguration;
     using Xamarin.Forms.Xaml;

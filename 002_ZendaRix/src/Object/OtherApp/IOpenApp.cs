@@ -1,0 +1,7 @@
+namespace ZendaRix.Object.OtherApp
+{
+    public interface IOpenApp
+    {
+        void OpenExternalApp(string data);
+    }
+}

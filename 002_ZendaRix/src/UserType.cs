@@ -1,0 +1,10 @@
+namespace ZendaRix
+{
+    public enum UserType
+    {
+        Agris,
+        Collaborateur,
+        ATC,
+        Administratifs
+    }
+}
