@@ -3,6 +3,7 @@ using Android.Webkit;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 
+[assembly: ExportRenderer(typeof(ZendaRix.Object.CustomWebView), typeof(ZendaRix.Droid.CustomWebViewRenderer))]
 namespace ZendaRix.Droid
 {
     [Obsolete]

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(ZendaRix.EnhancedTabbedPage), typeof(ZendaRix.Droid.EnhancedTabbedPageRenderer))]
 namespace ZendaRix.Droid
 {
     public class EnhancedTabbedPageRenderer : TabbedPageRenderer
@@ -16,6 +17,17 @@ namespace ZendaRix.Droid
         public EnhancedTabbedPageRenderer(Context context) : base(context)
         {
 
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<TabbedPage> e)
+        {
+            base.OnElementChanged(e);
+            // With the bar at the bottom, the renderer holds a RelativeLayout whose children include the BottomNavigationView.
+            for (int i = 0; i < ChildCount; i++)
+                if (GetChildAt(i) is Android.Widget.RelativeLayout layout)
+                    for (int j = 0; j < layout.ChildCount; j++)
+                        if (layout.GetChildAt(j) is BottomNavigationView view)
+                            _bottomNavigationView = view;
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)

@@ -11,7 +11,7 @@ namespace ZendaRix.Droid {
         /// <summary>
         ///  Design-time class defining the Xml IDs for the native Android resources used in this project.
         /// </summary>
-        public class Drawable {
+        public partial class Drawable {
             
             public const int abc_ab_share_pack_mtrl_alpha = 2131165190;
             

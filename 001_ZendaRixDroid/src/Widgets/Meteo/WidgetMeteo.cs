@@ -130,7 +130,13 @@ namespace ZendaRix.Droid.Widgets.Meteo
             var watchWidget = new ComponentName(context, Java.Lang.Class.FromType(typeof(WidgetMeteo)).Name);
 
             var views = BuildRemoteViews(context, appWidgetIds);
-            
+
+            // The day list goes to WidgetMeteoService (as WidgetCotations does), on the views already filled.
+            var serviceIntent = new Intent(context, typeof(WidgetMeteoService));
+            serviceIntent.PutExtra("dataMeteo", JsonConvert.SerializeObject(views.Item2));
+            serviceIntent.SetData(Android.Net.Uri.Parse(serviceIntent.ToUri(IntentUriType.AndroidAppScheme)));
+            views.Item1.SetRemoteAdapter(Resource.Id.lv_meteo_days, serviceIntent);
+
             appWidgetManager.UpdateAppWidget(watchWidget, views.Item1);
 
         }
@@ -352,8 +358,8 @@ namespace ZendaRix.Droid.Widgets.Meteo
             widgetView.SetTextViewText(Resource.Id.textLigneMiniColonnePrevision2, string.Format("{0}°C", Math.Round(nextDayMeteo.TemperatureMin)));
 
 
-            widgetView.SetViewVisibility(Resource.Id.groupMeteoWidget, ViewStates.Gone);
-            widgetView.SetViewVisibility(Resource.Id.error_meteo_widget_config, ViewStates.Visible);
+            widgetView.SetViewVisibility(Resource.Id.groupMeteoWidget, ViewStates.Visible);
+            widgetView.SetViewVisibility(Resource.Id.error_meteo_widget_config, ViewStates.Gone);
             return weatherOpenMeteo.WeathersDaily;
         }
 
