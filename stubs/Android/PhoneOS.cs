@@ -42,9 +42,9 @@ namespace Android.OS
         static readonly object gate = new object();
         static readonly Queue<Action> queue = new Queue<Action>();
         static long posted, idleAt;
-        static int operations, httpInFlight;
+        static int httpInFlight;
         public static Thread MainThread { get; private set; }
-        public static readonly SynchronizationContext Context = new MainThreadContext();
+        static MainThreadContext Context = new MainThreadContext();
         /// <summary>True while the user must answer something on screen (an alert): work awaiting it does not keep the phone busy.</summary>
         public static Func<bool> WaitsForUser;
         /// <summary>The platform's layout pass, run when the queue has emptied after work; returns true when it changed something.</summary>
@@ -115,7 +115,7 @@ namespace Android.OS
                     continue;
                 }
                 bool quiet = Volatile.Read(ref httpInFlight) <= 0
-                    && (Volatile.Read(ref operations) - Volatile.Read(ref clockWaits) <= 0 || (WaitsForUser?.Invoke() ?? false));
+                    && (Volatile.Read(ref Context.Operations) - Volatile.Read(ref clockWaits) <= 0 || (WaitsForUser?.Invoke() ?? false));
                 lock (gate)
                 {
                     if (queue.Count > 0) continue;
@@ -143,8 +143,10 @@ namespace Android.OS
         {
             public override void Post(SendOrPostCallback d, object state) => PhoneOS.Post(() => d(state));
             public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return 0; });
-            public override void OperationStarted() => Interlocked.Increment(ref operations);
-            public override void OperationCompleted() => Interlocked.Decrement(ref operations);
+            // Each boot has its own context, so work left pending by an app of an earlier boot is not waited for.
+            public int Operations;
+            public override void OperationStarted() => Interlocked.Increment(ref Operations);
+            public override void OperationCompleted() => Interlocked.Decrement(ref Operations);
             public override SynchronizationContext CreateCopy() => this;
         }
 
@@ -232,6 +234,7 @@ namespace Android.OS
             StartMainThread();
             Invoke(() =>
             {
+                SynchronizationContext.SetSynchronizationContext(Context = new MainThreadContext());
                 Locale = new System.Globalization.CultureInfo(Environment.GetEnvironmentVariable("PHONE_LOCALE") ?? "fr-FR");
                 System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = Locale;
                 lock (gate) queue.Clear();

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Android.OS;
 using ARelativeLayout = Android.Widget.RelativeLayout;
 using FrameLayout = Android.Widget.FrameLayout;
@@ -90,6 +91,9 @@ namespace Xamarin.Forms.Platform.Android
                 ((IWebViewController)Element).SendNavigating(args);
                 if (args.Cancel || !Alive(gen)) { if (gen == generation) IsLoading = false; return; }
                 IsLoading = true;
+                // Like Android's web view, the page loads after LoadUrl has returned.
+                await Task.Yield();
+                if (!Alive(gen)) return;
                 HttpResponseMessage response = null;
                 string error = null;
                 try
