@@ -91,31 +91,24 @@ namespace ZendaRix.Server
                 Images = p.Images.Select(i => new { ThumbnailUrl = s.Abs(i.ThumbnailUrl) })
             })));
 
-            app.MapPost("/api/notifications/envoi", async (HttpContext c) =>
-            {
-                var b = await Body(c);
-                if (b == null || Str(b, "idNotif") == "" || Topics(Str(b, "topic")).Length == 0)
-                    return Bad("idNotif et topic requis");
-                lock (s)
+            // envoi: push to each topic and a history entry; push: the push alone
+            foreach (var (route, withHisto) in new[] { ("/api/notifications/envoi", true), ("/api/notifications/push", false) })
+                app.MapPost(route, async (HttpContext c) =>
                 {
-                    foreach (var t in Topics(Str(b, "topic")))
-                        s.Pushes.Add(new Push(Str(b, "idNotif"), Str(b, "title"), Str(b, "content"), t, Str(b, "pageName"), Str(b, "pageUrl"), Now()));
-                    s.AddHisto(new Histo(Str(b, "idNotif"), Str(b, "title"), Str(b, "content"), DateTime.Now,
-                        Str(b, "histoDestinataires") != "" ? Str(b, "histoDestinataires") : Str(b, "topic"),
-                        Str(b, "histoExpediteur"), Str(b, "histoProvenance"), Str(b, "histoSociete"), Str(b, "pageName"), Str(b, "pageUrl")));
-                }
-                return Results.Text("OK");
-            });
-            app.MapPost("/api/notifications/push", async (HttpContext c) =>
-            {
-                var b = await Body(c);
-                if (b == null || Str(b, "idNotif") == "" || Topics(Str(b, "topic")).Length == 0)
-                    return Bad("idNotif et topic requis");
-                lock (s)
-                    foreach (var t in Topics(Str(b, "topic")))
-                        s.Pushes.Add(new Push(Str(b, "idNotif"), Str(b, "title"), Str(b, "content"), t, Str(b, "pageName"), Str(b, "pageUrl"), Now()));
-                return Results.Text("OK");
-            });
+                    var b = await Body(c);
+                    if (b == null || Str(b, "idNotif") == "" || Topics(Str(b, "topic")).Length == 0)
+                        return Bad("idNotif et topic requis");
+                    lock (s)
+                    {
+                        foreach (var t in Topics(Str(b, "topic")))
+                            s.Pushes.Add(new Push(Str(b, "idNotif"), Str(b, "title"), Str(b, "content"), t, Str(b, "pageName"), Str(b, "pageUrl"), Now()));
+                        if (withHisto)
+                            s.AddHisto(new Histo(Str(b, "idNotif"), Str(b, "title"), Str(b, "content"), DateTime.Now,
+                                Str(b, "histoDestinataires") != "" ? Str(b, "histoDestinataires") : Str(b, "topic"),
+                                Str(b, "histoExpediteur"), Str(b, "histoProvenance"), Str(b, "histoSociete"), Str(b, "pageName"), Str(b, "pageUrl")));
+                    }
+                    return Results.Text("OK");
+                });
             app.MapGet("/api/notifications/push", (HttpContext c) =>
             {
                 lock (s) return Json(s.Pushes.Where(p => Q(c, "topic") == "" || p.topic == Q(c, "topic")).ToList());
