@@ -222,6 +222,7 @@ namespace ZendaRix
                             LoginPage.userLogin = LoginPage.usersMultiLogin[comboBox.SelectedIndex];
                             FileManager.WriteStringWithFileName(FileList.StayConnectedAppli, JsonConvert.SerializeObject(LoginPage.userLogin));
                             var layoutUser2 = LayoutCustom.GetLayoutUser(LoginPage.userLogin, this);
+                            ((StackLayout)topLayout.Content).Children[0] = layoutUser2;
 
                             WebViewPage.isFirstLoadingAlreadyLogin = true;
                             // The web page is reloaded with the combo index as MultiTiersIndex, so

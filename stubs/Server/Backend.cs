@@ -194,6 +194,8 @@ namespace ZendaRix.Server
                 }
                 var accounts = s.Accounts(Q(c, "CodeExtranet"), Q(c, "Pwd"));
                 var first = accounts.FindIndex(u => Str(u, "Status") == "Actif");
+                // The account last chosen with MultiTiersIndex for this login is opened again.
+                lock (s) if (s.Chosen.TryGetValue(Q(c, "CodeExtranet").ToUpperInvariant(), out var chosen) && chosen < accounts.Count && Str(accounts[chosen], "Status") == "Actif") first = chosen;
                 if (first < 0 || (Q(c, "CustomerName") != "" && !s.Customers.Contains(Q(c, "CustomerName"))))
                     return Results.Redirect(o + "/echecconnexionmobileapp");
                 var token = Guid.NewGuid().ToString("N");
@@ -212,7 +214,12 @@ namespace ZendaRix.Server
                 var notes = new StringBuilder();
                 if (Q(c, "MultiTiersIndex") != "")
                 {
-                    if (int.TryParse(Q(c, "MultiTiersIndex"), out var i) && i >= 0 && i < se.Accounts.Count) { se.Index = i; se.ActingAs = null; }
+                    if (int.TryParse(Q(c, "MultiTiersIndex"), out var i) && i >= 0 && i < se.Accounts.Count)
+                    {
+                        se.Index = i; se.ActingAs = null;
+                        lock (s) s.Chosen[Str(se.User, "Code_Extranet").ToUpperInvariant()] = i;
+                        return Results.Redirect(o + c.Request.Path + QueryString.Create(c.Request.Query.Where(q => q.Key != "MultiTiersIndex")));
+                    }
                     else notes.Append("<p>Compte inconnu : ").Append(E(Q(c, "MultiTiersIndex"))).Append("</p>\n");
                 }
                 if (Q(c, "DalvorioListIDTiers") != "")
@@ -367,6 +374,7 @@ namespace ZendaRix.Server
             public readonly List<Histo> Histos = new();
             public readonly HashSet<(string, string)> Reads = new();
             public readonly Dictionary<string, Session> Sessions = new();
+            public readonly Dictionary<string, int> Chosen = new();
 
             public State(string dir, Dictionary<string, string> cfg)
             {

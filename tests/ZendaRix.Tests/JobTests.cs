@@ -96,7 +96,7 @@ namespace ZendaRix.Tests
             Assert.Equal("null", FileOf(p, "StayConnectedAppli"));
         }
 
-        // Job 6: staff act as a customer (home and PDF); a multi-account login switches account, kept for the next start.
+        // Job 6: staff act as a customer (home and PDF); a multi-account login switches account (menu, first link, site), kept for the next start.
         [Fact]
         public void Job06_ActAsCustomerAndSwitchAccount()
         {
@@ -110,8 +110,16 @@ namespace ZendaRix.Tests
             Tap(p, "☰ menu");
             Tap(p, "liste : M. MARTIN Paul");
             See(Tap(p, "GAEC MARTIN"), "Connecté : GAEC MARTIN");
+            See(Tap(p, "☰ menu"), "« GAEC MARTIN Mes informations »");
+            p.Do("back");
+            See(Tap(p, "lien « Relevé de compte (PDF) »"), "PdfPage", "Client : GAEC MARTIN (C1003)");
             Assert.Equal("1003", (string)JsonNode.Parse(FileOf(p, "StayConnectedAppli"))["ID"]);
-            See(Tap(Start(dir), "☰ menu"), "GAEC MARTIN Mes informations");
+            p = Start(dir);
+            See(p.Screen(), "Connecté : GAEC MARTIN");
+            See(Tap(p, "COTATIONS"), "| Betterave ");
+            See(Tap(p, "☰ menu"), "GAEC MARTIN Mes informations");
+            Tap(p, "liste :  GAEC MARTIN");
+            See(Tap(p, "M. MARTIN Paul"), "Connecté : MARTIN Paul"); // the login's first account again, as the other tests expect
         }
 
         // Job 7: web navigation: other site page, outside link, pull to refresh, load time-out with Attendre / Recharger.
