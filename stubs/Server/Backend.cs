@@ -439,7 +439,7 @@ namespace ZendaRix.Server
                     p.Id, LastModified = PagesDate, p.Title, p.ParentId, RootId = Root.Id, p.ShowInNavigation, NodeType = "Standard",
                     RedirectUrl = (object)null, HasChildren = Children(p.Id).Any(), Breadcrumb = crumbs, AvailableLanguages = new[] { "fr" },
                     PublicationDate = PagesDate, PageUrl = PageUrl(p), HasVisibleAndPublishedChildren = Children(p.Id).Any(c => c.ShowInNavigation),
-                    p.IntranetPermissions, ApprovalWorkflowState = "Published", p.ShowInApplication, AuthorizedProfil = ""
+                    p.IntranetPermissions, ApprovalWorkflowState = "Published", p.ShowInApplication, p.AuthorizedProfil
                 };
             }
 
@@ -550,6 +550,7 @@ namespace ZendaRix.Server
             public bool ShowInNavigation { get; set; }
             public bool ShowInApplication { get; set; }
             public string IntranetPermissions { get; set; } = "";
+            public string AuthorizedProfil { get; set; } = "";
             public bool Home { get; set; }
             public string Content { get; set; }
         }

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using PCLAppConfig;
 using Xunit;
+using ZendaRixDevice;
 using ZendaRix.Droid.Widgets.Meteo;
 using Drawable = ZendaRix.Droid.Resource.Drawable;
 
@@ -61,6 +63,28 @@ namespace ZendaRix.Tests
                 Assert.Equal(Cfg["UrlAccueilAdmin"] + "-tc", LoginPage.GetUrlAccueilWithUserType());
                 LoginPage.userLogin.Profil_Extranet = "";
                 Assert.Equal(Cfg["UrlAccueilAdmin"], LoginPage.GetUrlAccueilWithUserType());
+            }
+            finally { ResetSettings(); }
+        }
+
+        // RedirectHomePageByProfile on: a staff user with a profile gets the profile's home and exactly its pages; no profile keeps the user type's.
+        [Fact]
+        public void HomeAndMenuByProfile()
+        {
+            Phone On() { var phone = Start(); ConfigurationManager.AppSettings["RedirectHomePageByProfile"] = "true"; return phone; }
+            try
+            {
+                var p = Login("ATC01", p: On());
+                See(p.Screen(), "page web : " + Cfg["UrlAccueilTC"] + "-VIGNE?", "| Connecté : ROUSSEL Marc");
+                var s = Tap(p, "☰ menu");
+                var menu = Api("/api/pages?RootKey=extranet").AsArray().Where(n => (bool)n["ShowInNavigation"] && (bool)n["ShowInApplication"]).ToList();
+                Assert.Contains(menu, n => !((string)n["AuthorizedProfil"]).Contains("VIGNE"));
+                foreach (var page in menu)
+                    Assert.True(((string)page["AuthorizedProfil"]).Split(',').Contains("VIGNE") == Regex.IsMatch(s, @"\] " + ((string)page["Title"]).ToUpper() + @"(\n|  \[)"), (string)page["Title"]);
+                See(Expand(p, "ESPACE TECHNICO-COMMERCIAL"), "TOURNÉES");
+                p = Login("COL01", p: On());
+                See(p.Screen(), "page web : " + Cfg["UrlAccueilCollab"] + "?", "Connecté : PETIT Claire");
+                See(Tap(p, "☰ menu"), "COTATIONS", "MÉTÉO AGRICOLE", "MES DOCUMENTS");
             }
             finally { ResetSettings(); }
         }
