@@ -19,7 +19,6 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using AContext = Android.Content.Context;
 using AIntent = Android.Content.Intent;
-using TabbedPageSpecific = Xamarin.Forms.PlatformConfiguration.AndroidSpecific.TabbedPage;
 
 namespace Xamarin.Forms
 {
@@ -312,10 +311,8 @@ namespace Xamarin.Forms.Platform.Android
             var pages = ShownPages();
             foreach (var page in pages.SelectMany(AllPages))
                 if (!page.IsPlatformEnabled) { page.IsPlatformEnabled = true; changed = true; }
-            // Tabs next to the current one are laid out too (the view pager keeps OffscreenPageLimit pages on each side).
-            var laidOut = pages.Concat(pages.OfType<TabbedPage>().SelectMany(t => t.Children.Where(c =>
-                Math.Abs(t.Children.IndexOf(c) - t.Children.IndexOf(t.CurrentPage)) <= TabbedPageSpecific.GetOffscreenPageLimit(t)))).Distinct();
-            foreach (var page in laidOut.Where(p => p.Parent != null || p == Application.Current?.MainPage))
+            // As on Android, every page of a navigation stack and every tab gets its renderer when pushed or set, not when shown.
+            foreach (var page in pages.SelectMany(AllPages).Distinct().Where(p => p.Parent != null || p == Application.Current?.MainPage))
                 foreach (var element in Descendants(page))
                     if (element is VisualElement visual && GetRenderer(visual) == null && CreateRenderer(visual)) changed = true;
             foreach (var page in shown.Where(p => !pages.Contains(p)).Reverse().ToList()) { page.SendDisappearing(); changed = true; }

@@ -195,10 +195,22 @@ namespace Android.OS
             Post(() => FireTimers(until));
         }
 
-        /// <summary>Whether the phone has a network connection (the browser fails without one).</summary>
+        /// <summary>Whether the phone has a network connection (the browser and the app's HTTP requests fail without one).</summary>
         public static bool Online { get; set; } = true;
         /// <summary>A slow network: each page the browser loads takes this long on the virtual clock (zero: at once).</summary>
         public static TimeSpan NetworkDelay { get; set; }
+
+        /// <summary>The phone's network for every HTTP request of the app (HttpClient, HttpWebRequest): offline, requests go
+        /// through a port of this machine that refuses connections, and fail as on a phone without network.</summary>
+        sealed class PhoneNetwork : System.Net.IWebProxy
+        {
+            readonly System.Net.Sockets.Socket refusing = new System.Net.Sockets.Socket(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+            public PhoneNetwork() => refusing.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+            public System.Net.ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => new Uri("http://" + refusing.LocalEndPoint);
+            public bool IsBypassed(Uri host) => Online;
+        }
+        static readonly PhoneNetwork Network = new PhoneNetwork();
         static int clockWaits;
 
         /// <summary>Completes when the virtual clock has advanced by span; work awaiting it does not keep the phone busy.</summary>
@@ -241,6 +253,7 @@ namespace Android.OS
                 lock (timers) timers.Clear();
                 lock (reports) reports.Clear();
                 Clock = TimeSpan.Zero; Online = true; NetworkDelay = TimeSpan.Zero; clockWaits = 0;
+                System.Net.Http.HttpClient.DefaultProxy = System.Net.WebRequest.DefaultWebProxy = Network;
                 Android.Webkit.CookieManager.Instance.RemoveAllCookies();
                 App = app; resourceNames = null;
                 CurrentActivity = null; PermissionRequest = null;

@@ -194,8 +194,9 @@ namespace ZendaRixDevice
                     RenderCombo(combo, depth);
                     return;
                 case SfNumericUpDown number:
-                    Line(Num(null, s => number.Value = double.Parse(s.Replace(',', '.'), CultureInfo.InvariantCulture))
-                         + "nombre : " + Convert.ToString(number.Value, CultureInfo.InvariantCulture), depth);
+                    Line((number.IsEditable ? Num(null, s => number.Value = double.Parse(s.Replace(',', '.'), CultureInfo.InvariantCulture)) : "")
+                         + "nombre : " + Convert.ToString(number.Value, CultureInfo.InvariantCulture)
+                         + "  " + Num(() => number.Spin(-1)) + "« − »  " + Num(() => number.Spin(1)) + "« + »", depth);
                     return;
                 case SfBusyIndicator busyIndicator:
                     if (busyIndicator.IsBusy) Line("(chargement" + (string.IsNullOrEmpty(busyIndicator.Title) ? "" : " : " + busyIndicator.Title) + ")", depth);

@@ -21,13 +21,16 @@ namespace ZendaRix.Tests
             See(Start(dir).Screen(), "LoginPage", "-- alerte : Session expirée --");
         }
 
-        // Job 2: login with several accounts: welcome layout, duplicates by name dropped, files saved, web session, main screen.
+        // Job 2: login offline fails; with several accounts: welcome layout, duplicates by name dropped, files saved, web session, main screen.
         [Fact]
         public void Job02_Login()
         {
             var p = Start();
             Type(p, "Identifiant", "AGRI02");
             Type(p, "Mot de passe", "agri02");
+            p.Do("network off");
+            See(Tap(p, "CONNEXION"), "-- alerte : Erreur --", "Votre connexion ne permet pas l'accès à ce service.");
+            Tap(p, "Ok");
             p.Do("network slow 5");
             See(Tap(p, "CONNEXION"), "WebViewLogin", "Bienvenue M. MARTIN Paul", Cfg["MessageDeBienvenue"]);
             p.Do("network on");
@@ -63,7 +66,7 @@ namespace ZendaRix.Tests
             See(Tap(p, "☰ menu"), "MAGNESA");
         }
 
-        // Job 4: main screen: home and tabs by user type, tab bar on pages pushed over the tabs, unread notification icon.
+        // Job 4: main screen: home and tabs by user type, tab bar on pages pushed over the tabs, back to the home tab, unread notification icon.
         [Fact]
         public void Job04_MainScreen()
         {
@@ -75,6 +78,10 @@ namespace ZendaRix.Tests
             Tap(p, "ACCUEIL");
             See(Tap(p, "lien « Mes documents »"), "titre : Mes documents", "« ACCUEIL »", "« COTATIONS »", "« MÉTÉO »");
             See(Tap(p, "« COTATIONS »"), "*COTATIONS*", "titre : Cotations");
+            p = Login("AGRI01");
+            p.Do($"push topic=1001 title=Doc body=Voir action_page_name=MES_DOCUMENTS action_page_url={Site}/extranet/documents");
+            See(p.Do("notification"), "WebViewPage « MES_DOCUMENTS »");
+            See(p.Do("back"), "*ACCUEIL*", "page web : " + Cfg["Url"], "Connecté : DUPONT Jean");
             See(Login("ATC01").Screen(), "WebViewPage « ACCUEIL TC »", "[4] *ACCUEIL TC*  [5] COTATIONS  [6] NOTIFICATIONS");
         }
 
@@ -153,7 +160,7 @@ namespace ZendaRix.Tests
             See(Tap(p, "Retour"), "WebViewPage « ACCUEIL »");
         }
 
-        // Job 9: barcodes: camera permission, product scan into a quick order, generic scanner into a search.
+        // Job 9: barcodes: camera permission, product scan (quantity by pack, no typing) into a quick order, generic scanner into a search.
         [Fact]
         public void Job09_Barcodes()
         {
@@ -161,10 +168,13 @@ namespace ZendaRix.Tests
             See(Tap(p, "lien « Commande rapide par codes-barres »"), "Permission demandée : android.permission.CAMERA", "WebViewPage « ACCUEIL »");
             p.Do("grant CAMERA");
             See(Tap(p, "lien « Commande rapide par codes-barres »"), "ScanQrCodePage");
-            See(p.Do("scan 3760123450027"), "Semences blé tendre Rubisko - 10 doses", "nombre : 10");
+            var s = See(p.Do("scan 3760123450010"), "Désherbant Glyphéo 360 - bidon 2,5 L", "nombre : 2.5 ");
+            Assert.DoesNotContain("] nombre", s);
+            See(Tap(p, "« + »"), "nombre : 5 ");
+            See(Tap(p, "« − »"), "nombre : 2.5 ");
             Tap(p, "Scan_IconValider");
-            See(Tap(p, "Terminer"), "commande-rapide?indexCatalogue=produits&wordsMode=0&searchQuery=3760123450027,10&searchId=3",
-                "| Semences blé tendre Rubisko - 10 doses 3760123450027 10");
+            See(Tap(p, "Terminer"), "commande-rapide?indexCatalogue=produits&wordsMode=0&searchQuery=3760123450010,2V5&searchId=3",
+                "| Désherbant Glyphéo 360 - bidon 2,5 L 3760123450010 2.5");
             p.Do("back");
             See(Tap(p, "lien « Rechercher un produit par code-barre »"), "ZXingScannerPage");
             See(p.Do("scan 3760123450041"), "recherche?search=3760123450041", "Ficelle agricole 400 m (3760123450041)");

@@ -144,9 +144,10 @@ namespace ZendaRix.Tests
             p.Do("grant CAMERA");
             Tap(p, "lien « Commande rapide par codes-barres »");
             p.Do("scan 3760123450010");
+            Tap(p, "« + »");
             Tap(p, "Scan_IconValider");
-            See(p.Do("scan 3760123450010"), "ARTICLE DÉJÀ SCANNÉ", "nombre : 2.5");
-            Type(p, "nombre", "5");
+            See(p.Do("scan 3760123450010"), "ARTICLE DÉJÀ SCANNÉ", "nombre : 5 ");
+            Tap(p, "« + »");
             Tap(p, "Scan_IconValider");
             See(p.Do("scan 4006381333931"), "ARTICLE INTROUVABLE", "???");
             Tap(p, "Scan_IconAnnuler");
@@ -155,13 +156,12 @@ namespace ZendaRix.Tests
             p.Do("scan 3760123450041");
             Tap(p, "Scan_IconValider");
             p.Do("scan 3760123450034");
-            Type(p, "nombre", "7.5");
             Tap(p, "Scan_IconValider");
             var s = p.Screen();
             p.Do("tap " + Num(s.Substring(s.IndexOf("Ficelle agricole")), "Scan_IconSupr"));
-            See(Tap(p, "Terminer"), "searchQuery=3760123450010,5;3760123450034,7V5&searchId=3",
-                "| Désherbant Glyphéo 360 - bidon 2,5 L 3760123450010 5", "| Fongicide Elatus Era - bidon 5 L 3760123450034 7.5");
-            See(Menu(p, "MON PANIER"), "Désherbant Glyphéo 360 - bidon 2,5 L : 5", "Fongicide Elatus Era - bidon 5 L : 7.5");
+            See(Tap(p, "Terminer"), "searchQuery=3760123450010,7V5;3760123450034,5&searchId=3",
+                "| Désherbant Glyphéo 360 - bidon 2,5 L 3760123450010 7.5", "| Fongicide Elatus Era - bidon 5 L 3760123450034 5");
+            See(Menu(p, "MON PANIER"), "Désherbant Glyphéo 360 - bidon 2,5 L : 7.5", "Fongicide Elatus Era - bidon 5 L : 5");
         }
 
         // WidgetMeteo.GetIdImageMeteo (snow > rain > clouds, storm variants, counts) and GetWindCompassWithDeg (16 sectors, French letters).

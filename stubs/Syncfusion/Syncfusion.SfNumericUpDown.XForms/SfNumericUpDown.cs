@@ -34,7 +34,7 @@ namespace Syncfusion.SfNumericUpDown.XForms
         public static readonly BindableProperty UpDownButtonColorProperty =
             BindableProperty.Create(nameof(UpDownButtonColor), typeof(Color), typeof(SfNumericUpDown), Color.Default);
 
-        // Device input: the screen types a number into the field (Value = number).
+        // Device input: the screen types a number into the field (Value = number) where IsEditable.
         public object Value
         {
             get => GetValue(ValueProperty);
@@ -99,6 +99,12 @@ namespace Syncfusion.SfNumericUpDown.XForms
         {
             get => (Color)GetValue(UpDownButtonColorProperty);
             set => SetValue(UpDownButtonColorProperty, value);
+        }
+
+        // Device input: a spin button is touched (up: +1, down: -1), one StepValue within Minimum and Maximum.
+        public void Spin(int direction)
+        {
+            Value = Convert.ToDouble(Value, CultureInfo.InvariantCulture) + direction * StepValue;
         }
 
         object Clamp(double value)
