@@ -21,18 +21,15 @@ namespace Android.App
     {
         public Intent Intent { get; set; }
         public bool IsFinishing { get; private set; }
-        public override Context ApplicationContext => Application.Context;
 
         internal void PerformCreate()
         {
             OnCreate(null);
             OnStart();
-            OnResume();
         }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
-        protected virtual void OnResume() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnNewIntent(Intent intent) { }
         public virtual void OnBackPressed() => Finish();
@@ -56,7 +53,6 @@ namespace Android.App
         public string Icon { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
-        public bool Exported { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
     }
@@ -79,10 +75,8 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class MetaDataAttribute : Attribute
     {
-        public MetaDataAttribute(string name) { Name = name; }
-        public string Name { get; }
+        public MetaDataAttribute(string name) { }
         public string Resource { get; set; }
-        public string Value { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -104,10 +98,8 @@ namespace Android.App
 
     public class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; }
         public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
         public string Description { get; set; }
     }
 
@@ -116,7 +108,6 @@ namespace Android.App
         public string ChannelId { get; set; }
         public string Title { get; set; }
         public string Text { get; set; }
-        public int SmallIcon { get; set; }
         public bool AutoCancel { get; set; }
         public PendingIntent ContentIntent { get; set; }
     }
@@ -203,7 +194,7 @@ namespace AndroidX.Core.App
             public Builder(Context context, string channelId) { notification.ChannelId = channelId; }
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
-            public Builder SetSmallIcon(int icon) { notification.SmallIcon = icon; return this; }
+            public Builder SetSmallIcon(int icon) => this;
             public Builder SetAutoCancel(bool autoCancel) { notification.AutoCancel = autoCancel; return this; }
             public Builder SetShowWhen(bool showWhen) => this;
             public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
@@ -214,7 +205,7 @@ namespace AndroidX.Core.App
 
 namespace Android.Gms.Common
 {
-    public static class ConnectionResult { public const int Success = 0; public const int ServiceMissing = 1; }
+    public static class ConnectionResult { public const int Success = 0; }
 
     public class GoogleApiAvailability : Java.Lang.Object
     {

@@ -14,7 +14,6 @@ namespace Android.Content
         public virtual PM.PackageManager PackageManager => PM.PackageManager.Instance;
         public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual void StartActivity(Intent intent) => PhoneOS.StartActivity(intent);
-        public virtual void SendBroadcast(Intent intent) => PhoneOS.SendBroadcast(intent);
         public virtual Java.Lang.Object GetSystemService(string name)
             => name == NotificationService ? Android.App.NotificationManager.Instance : null;
     }
@@ -33,10 +32,8 @@ namespace Android.Content
 
     public class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
+        public ComponentName(string pkg, string cls) { ClassName = cls; }
         public ComponentName(Context context, string cls) : this(context.PackageName, cls) { }
-        public ComponentName(Context context, Type type) : this(context.PackageName, type.FullName) { }
-        public string PackageName { get; }
         public string ClassName { get; }
     }
 
@@ -49,35 +46,29 @@ namespace Android.Content
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
-        public Intent() { }
         public Intent(string action) { Action = action; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
-        public Intent(Context context, Type type) { ComponentType = type; Component = new ComponentName(context, type); Package = context.PackageName; }
+        public Intent(Context context, Type type) { ComponentType = type; Package = context.PackageName; }
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
         public string DataString => Data?.ToString();
         public string Package { get; set; }
-        public ComponentName Component { get; set; }
         /// <summary>The app class the intent names explicitly (activity, receiver or service).</summary>
         public Type ComponentType { get; set; }
-        public ActivityFlags Flags { get; set; }
-        public List<string> Categories { get; } = new List<string>();
-        public Bundle Extras => extras.Count == 0 ? null : new Bundle(extras);
+        public Bundle Extras => extras.Count == 0 ? null : new Bundle();
         public IEnumerable<string> ExtrasText => extras.Select(e => e.Key + "=" + (e.Value is int[] a ? string.Join(",", a) : e.Value));
 
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent SetPackage(string package) { Package = package; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-        public Intent AddCategory(string category) { Categories.Add(category); return this; }
+        public Intent AddFlags(ActivityFlags flags) => this;
+        public Intent SetFlags(ActivityFlags flags) => this;
+        public Intent AddCategory(string category) => this;
         public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, int value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, bool value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, int[] value) { extras[name] = value; return this; }
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
-        public int GetIntExtra(string name, int defaultValue) => extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
         public int[] GetIntArrayExtra(string name) => extras.TryGetValue(name, out var v) ? v as int[] : null;
 
         public string ToUri(IntentUriType type)
@@ -100,7 +91,6 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
         public string VersionName { get; set; }
     }
 
@@ -119,7 +109,7 @@ namespace Android.Content.PM
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
             => PhoneOS.InstalledPackages.TryGetValue(packageName, out var version)
-                ? new PackageInfo { PackageName = packageName, VersionName = version }
+                ? new PackageInfo { VersionName = version }
                 : throw new NameNotFoundException(packageName);
     }
 }
@@ -131,7 +121,6 @@ namespace Android.Net
         readonly string text;
         Uri(string text) { this.text = text; }
         public static Uri Parse(string uriString) => new Uri(uriString);
-        public string Scheme => text.Contains(':') ? text.Substring(0, text.IndexOf(':')) : null;
         public override string ToString() => text;
     }
 }
@@ -155,14 +144,13 @@ namespace Android
         public static class Permission
         {
             public const string BindRemoteviews = "android.permission.BIND_REMOTEVIEWS";
-            public const string Camera = "android.permission.CAMERA";
         }
     }
 }
 
 namespace Android.Provider
 {
-    public static class BaseColumns { public const string Id = "_id"; }
+    public static class BaseColumns { }
 }
 
 namespace Android.Preferences

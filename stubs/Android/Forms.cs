@@ -31,7 +31,6 @@ namespace Xamarin.Forms
     public static class Forms
     {
         static bool alertsSubscribed;
-        public static bool IsInitialized { get; private set; }
         [Obsolete("Context is obsolete as of version 2.5. Please use a local context instead.")]
         public static AContext Context => (AContext)PhoneOS.CurrentActivity ?? global::Android.App.Application.Context;
 
@@ -53,7 +52,6 @@ namespace Xamarin.Forms
             }
             PhoneOS.Render = Platform.Android.Platform.Render;
             PhoneOS.WaitsForUser = () => Platform.Android.Platform.Alerts.Count > 0;
-            IsInitialized = true;
         }
 
         sealed class PhoneDeviceInfo : DeviceInfo
@@ -126,8 +124,7 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement) { OldElement = oldElement; NewElement = newElement; }
-        public TElement OldElement { get; }
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement) { NewElement = newElement; }
         public TElement NewElement { get; }
     }
 
@@ -198,12 +195,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnStart();
             if (!started) { started = true; application?.SendStart(); }
-        }
-
-        protected override void OnNewIntent(AIntent intent)
-        {
-            base.OnNewIntent(intent);
-            CheckForAppLink(intent);
         }
 
         public override void OnBackPressed()

@@ -22,11 +22,8 @@ namespace Java.IO
 {
     public class File : Java.Lang.Object
     {
-        public File(string path) { Path = path; }
         public File(string parent, string child) { Path = System.IO.Path.Combine(parent, child); }
         public string Path { get; }
-        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public string Name => System.IO.Path.GetFileName(Path);
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
         public bool Delete() { if (!System.IO.File.Exists(Path)) return false; System.IO.File.Delete(Path); return true; }
     }

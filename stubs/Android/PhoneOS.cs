@@ -17,11 +17,7 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object
     {
-        internal readonly Dictionary<string, object> Values;
-        public Bundle() : this(new Dictionary<string, object>()) { }
-        internal Bundle(Dictionary<string, object> values) { Values = values; }
-        public string GetString(string key) => Values.TryGetValue(key, out var v) ? v as string : null;
-        public ICollection<string> KeySet() => Values.Keys;
+        internal Bundle() { }
     }
 
     public enum BuildVersionCodes { O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33 }
@@ -237,7 +233,7 @@ namespace Android.OS
         public static readonly Dictionary<string, string> InstalledPackages = new Dictionary<string, string>();
         static Dictionary<int, string> resourceNames;
 
-        /// <summary>The phone's language and region (French phone; PHONE_LOCALE overrides), the main thread's culture.</summary>
+        /// <summary>The phone's language and region (a French phone), the main thread's culture.</summary>
         public static System.Globalization.CultureInfo Locale { get; private set; }
 
         /// <summary>Turns the phone on with one app installed (the assembly holding its activities, manifest and resources).</summary>
@@ -247,7 +243,7 @@ namespace Android.OS
             Invoke(() =>
             {
                 SynchronizationContext.SetSynchronizationContext(Context = new MainThreadContext());
-                Locale = new System.Globalization.CultureInfo(Environment.GetEnvironmentVariable("PHONE_LOCALE") ?? "fr-FR");
+                Locale = new System.Globalization.CultureInfo("fr-FR");
                 System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = Locale;
                 lock (gate) queue.Clear();
                 lock (timers) timers.Clear();

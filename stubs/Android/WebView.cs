@@ -22,18 +22,13 @@ namespace Android.Webkit
     {
         public static CookieManager Instance { get; } = new CookieManager();
         public CookieContainer Container { get; private set; } = new CookieContainer();
-        public bool AcceptCookie { get; private set; } = true;
-        public void SetAcceptCookie(bool accept) => AcceptCookie = accept;
         public void SetAcceptThirdPartyCookies(Xamarin.Forms.Platform.Android.FormsWebView webView, bool accept) { }
-        public string GetCookie(string url) => Container.GetCookieHeader(new Uri(url));
         public void RemoveAllCookies() => Container = new CookieContainer();
     }
 
     public class WebSettings : Java.Lang.Object
     {
-        public bool JavaScriptEnabled { get; set; }
-        public bool SupportMultipleWindows { get; private set; }
-        public void SetSupportMultipleWindows(bool support) => SupportMultipleWindows = support;
+        public void SetSupportMultipleWindows(bool support) { }
     }
 }
 

@@ -28,9 +28,7 @@ namespace Android.Views
         public int Top { get; private set; }
         public int Width { get; private set; }
         public int Height { get; private set; }
-        public ViewStates Visibility { get; set; }
-        public Drawable Background { get; private set; }
-        public void SetBackground(Drawable background) => Background = background;
+        public void SetBackground(Drawable background) { }
 
         public void Layout(int l, int t, int r, int b)
         {
@@ -59,11 +57,6 @@ namespace Android.Graphics
         readonly int argb;
         public Color(int argb) { this.argb = argb; }
         public Color(int r, int g, int b, int a) { argb = (a << 24) | (r << 16) | (g << 8) | b; }
-        public byte A => (byte)(argb >> 24);
-        public byte R => (byte)(argb >> 16);
-        public byte G => (byte)(argb >> 8);
-        public byte B => (byte)argb;
-        public int ToArgb() => argb;
         public static explicit operator int(Color color) => color.argb;
 
         public static Color ParseColor(string text)
@@ -79,12 +72,11 @@ namespace Android.Graphics
     public class Paint : Java.Lang.Object
     {
         public Color Color { get; set; }
-        public Style PaintStyle { get; private set; } = Style.Fill;
-        public void SetStyle(Style style) => PaintStyle = style;
+        public void SetStyle(Style style) { }
 
         public sealed class Style : Java.Lang.Object
         {
-            public static readonly Style Fill = new Style(), Stroke = new Style(), FillAndStroke = new Style();
+            public static readonly Style Fill = new Style();
         }
     }
 }
@@ -103,10 +95,8 @@ namespace Android.Graphics.Drawables
 
     public class LayerDrawable : Drawable
     {
-        public LayerDrawable(Drawable[] layers) { Layers = layers; Insets = new int[layers.Length][]; }
-        public Drawable[] Layers { get; }
-        public int[][] Insets { get; }
-        public void SetLayerInset(int index, int l, int t, int r, int b) => Insets[index] = new[] { l, t, r, b };
+        public LayerDrawable(Drawable[] layers) { }
+        public void SetLayerInset(int index, int l, int t, int r, int b) { }
     }
 }
 
@@ -118,8 +108,7 @@ namespace Android.Widget
     /// <summary>Views described for another process: every call is recorded, the widget host applies them.</summary>
     public class RemoteViews : Java.Lang.Object
     {
-        public RemoteViews(string packageName, int layoutId) { PackageName = packageName; LayoutId = layoutId; }
-        public string PackageName { get; }
+        public RemoteViews(string packageName, int layoutId) { LayoutId = layoutId; }
         public int LayoutId { get; }
         public List<(int ViewId, string Method, object Value)> Actions { get; } = new List<(int, string, object)>();
 
@@ -140,14 +129,9 @@ namespace Android.Widget
         public interface IRemoteViewsFactory
         {
             int Count { get; }
-            long GetItemId(int position);
             RemoteViews GetViewAt(int position);
-            RemoteViews LoadingView { get; }
-            int ViewTypeCount { get; }
-            bool HasStableIds { get; }
             void OnCreate();
             void OnDataSetChanged();
-            void OnDestroy();
         }
     }
 }
@@ -157,7 +141,7 @@ namespace Android.Appwidget
     /// <summary>A view of a widget on the home screen, inflated from a layout of the app, with what RemoteViews set on it.</summary>
     public class HostView
     {
-        public string Tag, Id, Text, Image, Error;
+        public string Id, Text, Image, Error;
         public ViewStates Visibility;
         public PendingIntent Click;
         public readonly Dictionary<string, string> Properties = new Dictionary<string, string>();
@@ -177,7 +161,6 @@ namespace Android.Appwidget
             string Attr(string name) => (string)element.Attribute(PhoneOS.AndroidNs + name);
             var view = new HostView
             {
-                Tag = element.Name.LocalName,
                 Id = Attr("id")?.Split('/').Last(),
                 Text = Attr("text"),
                 Image = Attr("src")?.Split('/').Last(),

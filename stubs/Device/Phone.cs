@@ -23,9 +23,7 @@ namespace ZendaRixDevice
             + "| notification | network on|off|slow [SECONDES] | grant PERMISSION | open URL | wait SECONDES | launch | install PAQUET | screen | quit";
 
         /// <summary>How long a command may keep the phone busy before the screen is shown anyway.</summary>
-        public TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(double.TryParse(Environment.GetEnvironmentVariable("PHONE_IDLE_TIMEOUT"), out var s) ? s : 30);
-        /// <summary>Every event the phone reported since it started (browser opened, store, notification refused...).</summary>
-        public List<string> Events { get; } = new List<string>();
+        public TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(30);
         public string DataDirectory { get; private set; }
         bool busy;
 
@@ -98,7 +96,6 @@ namespace ZendaRixDevice
                 case "launch": Run(() => PhoneOS.StartActivity(PhoneOS.LauncherIntent())); break;
                 case "install": Run(() => PhoneOS.InstalledPackages[rest] = "1.0"); break;
                 case "screen": break;
-                case "quit": Run(() => PhoneOS.CurrentActivity?.Finish()); break;
                 default: return Note("commande inconnue : " + verb + "\ncommandes : " + Commands);
             }
             return Screen();

@@ -95,7 +95,6 @@ namespace ZendaRixDevice
                 shareSeen = Share.LastRequest;
                 events.Add("Partage : « " + shareSeen.Title + " » " + shareSeen.File?.FullPath);
             }
-            Events.AddRange(events);
             shownEvents.AddRange(events);
         }
 

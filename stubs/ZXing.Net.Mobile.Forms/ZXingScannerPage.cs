@@ -20,18 +20,6 @@ namespace ZXing.Net.Mobile.Forms
             set => scanner.IsScanning = value;
         }
 
-        public bool IsAnalyzing
-        {
-            get => scanner.IsAnalyzing;
-            set => scanner.IsAnalyzing = value;
-        }
-
         public event Action<Result> OnScanResult;
-
-        // Device input: the camera sees a barcode.
-        public void RaiseScanResult(Result result)
-        {
-            scanner.RaiseScanResult(result);
-        }
     }
 }

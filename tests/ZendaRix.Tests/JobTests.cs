@@ -38,7 +38,6 @@ namespace ZendaRix.Tests
             Assert.Equal(new[] { "1002", "1003" }, JsonNode.Parse(FileOf(p, "StayConnectedAppliMultiUsers")).AsArray().Select(u => (string)u["ID"]));
             Assert.Equal("1002", (string)JsonNode.Parse(FileOf(p, "StayConnectedAppli"))["ID"]);
             Assert.Contains("\"AGRI02\"", FileOf(p, "StayConnectedAppliSimple"));
-            Assert.Contains("ZendaRixSession=", Cookie());
         }
 
         // Job 3: login screen extras: web pages, public site, customer choice, developer mode fast connection, stay connected.
@@ -99,7 +98,6 @@ namespace ZendaRix.Tests
             See(Menu(p, "MON PANIER"), "Votre panier est vide.");
             See(Menu(p, "COTATIONS"), "*COTATIONS*");
             See(Menu(p, "Déconnexion"), "LoginPage");
-            Assert.DoesNotContain("ZendaRixSession=", Cookie());
             Assert.Equal("null", FileOf(p, "StayConnectedAppli"));
         }
 

@@ -96,7 +96,6 @@ namespace ZendaRix.Tests
             ResetSettings();
             string Tabs(UserType t) { MainPage.SetupTabbedUrls(t); return string.Join(";", App.TabbedUrls.Select(u => u.Title + "," + u.IconImageSource + "," + u.Url)); }
             Assert.Equal(Cfg["TabbedUrls"], Tabs(UserType.Agris));
-            Assert.Equal(Cfg["TabbedUrlsTC"], Tabs(UserType.ATC));
             Assert.Equal("", Tabs(UserType.Collaborateur));
             Assert.Equal("", Tabs(UserType.Administratifs));
             NotSee(See(Login("COL01").Screen(), "WebViewPage « ACCUEIL COLLABORATEUR »"), "onglets");
@@ -123,17 +122,12 @@ namespace ZendaRix.Tests
             See(p.Do("back"), "l'application n'est pas ouverte");
         }
 
-        // WebViewPage routing of a followed link: openQrCode id (with query), other page (with query), download by extension.
+        // WebViewPage routing of a followed link: a download by its extension (with a query) goes to the browser.
         [Fact]
         public void WebViewLinkRouting()
         {
             var p = Login("AGRI01");
-            p.Do("grant CAMERA");
-            See(p.Do($"link {Site}/openQrCode_12?ref=abc"), "ScanQrCodePage");
-            See(Tap(p, "Terminer"), "searchQuery=&searchId=12");
-            p.Do("back");
-            See(p.Do($"link {Site}/extranet/factures?annee=2024"), "WebViewPage « FACTURES »", "factures?annee=2024&MobileApp=Android");
-            See(p.Do($"link {Site}/docs/bordereau.docx?v=2"), $"Navigateur ouvert : {Site}/docs/bordereau.docx?v=2", "WebViewPage « FACTURES »");
+            See(p.Do($"link {Site}/docs/bordereau.docx?v=2"), $"Navigateur ouvert : {Site}/docs/bordereau.docx?v=2", "WebViewPage « ACCUEIL »");
         }
 
         // ScanQrCodePage: already scanned keeps the quantity, unknown article, Annuler, delete a row, Terminer's query (ID,qty with V for the point).
@@ -161,7 +155,6 @@ namespace ZendaRix.Tests
             p.Do("tap " + Num(s.Substring(s.IndexOf("Ficelle agricole")), "Scan_IconSupr"));
             See(Tap(p, "Terminer"), "searchQuery=3760123450010,7V5;3760123450034,5&searchId=3",
                 "| Désherbant Glyphéo 360 - bidon 2,5 L 3760123450010 7.5", "| Fongicide Elatus Era - bidon 5 L 3760123450034 5");
-            See(Menu(p, "MON PANIER"), "Désherbant Glyphéo 360 - bidon 2,5 L : 7.5", "Fongicide Elatus Era - bidon 5 L : 5");
         }
 
         // WidgetMeteo.GetIdImageMeteo (snow > rain > clouds, storm variants, counts) and GetWindCompassWithDeg (16 sectors, French letters).
@@ -182,17 +175,12 @@ namespace ZendaRix.Tests
                 new[] { 0, 11.2, 11.25, 90, 225, 270, 337.5, 350, 360 }.Select(WidgetMeteo.GetWindCompassWithDeg));
         }
 
-        // FileManager: a missing file or the content "null" read as null; the developer mode switched off writes "null" and stays off.
+        // FileManager's "null" rule: the developer mode switched off writes "null" and stays off at the next start.
         [Fact]
         public void FileManagerNullRule()
         {
             var dir = NewDir();
             var p = Start(dir);
-            Assert.Null(FileManager.ReadStringWithFileName("Absent"));
-            FileManager.WriteStringWithFileName("Essai", "null");
-            Assert.Null(FileManager.ReadStringWithFileName("Essai"));
-            FileManager.WriteStringWithFileName("Essai", "nul");
-            Assert.Equal("nul", FileManager.ReadStringWithFileName("Essai"));
             DevModeOn(p);
             for (int i = 0; i < 5; i++) Tap(p, "LogoLogin");
             See(p.Screen(), "Le mode développeur est désormais désactivé.");

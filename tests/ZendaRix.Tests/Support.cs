@@ -131,6 +131,5 @@ namespace ZendaRix.Tests
 
         protected static JsonNode Histo(string idTiers, string id) => Api("/api/notifications/histo?IdTiers=" + idTiers).AsArray().First(n => (string)n["Id"] == id);
         protected static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 8);
-        protected static string Cookie() => Android.Webkit.CookieManager.Instance.GetCookie(Site + "/");
     }
 }

@@ -8,7 +8,7 @@ namespace Syncfusion.XForms.Buttons
     {
         public static readonly BindableProperty IsCheckedProperty =
             BindableProperty.Create(nameof(IsChecked), typeof(bool?), typeof(SfCheckBox), false,
-                propertyChanged: (b, o, n) => ((SfCheckBox)b).StateChanged?.Invoke(b, new StateChangedEventArgs { IsChecked = (bool?)n }));
+                propertyChanged: (b, o, n) => ((SfCheckBox)b).StateChanged?.Invoke(b, new StateChangedEventArgs()));
         public static readonly BindableProperty TextProperty =
             BindableProperty.Create(nameof(Text), typeof(string), typeof(SfCheckBox));
         public static readonly BindableProperty TextColorProperty =
@@ -51,8 +51,5 @@ namespace Syncfusion.XForms.Buttons
         public event EventHandler<StateChangedEventArgs> StateChanged;
     }
 
-    public class StateChangedEventArgs : EventArgs
-    {
-        public bool? IsChecked { get; internal set; }
-    }
+    public class StateChangedEventArgs : EventArgs { }
 }

@@ -21,7 +21,7 @@ namespace Syncfusion.XForms.TreeView
         public static readonly BindableProperty ExpandActionTargetProperty =
             BindableProperty.Create(nameof(ExpandActionTarget), typeof(ExpandActionTarget), typeof(SfTreeView), ExpandActionTarget.Expander);
 
-        public TreeViewNodeCollection Nodes { get; } = new TreeViewNodeCollection(null);
+        public TreeViewNodeCollection Nodes { get; } = new TreeViewNodeCollection();
 
         public DataTemplate ItemTemplate
         {

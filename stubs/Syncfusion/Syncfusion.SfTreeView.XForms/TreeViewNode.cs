@@ -14,7 +14,7 @@ namespace Syncfusion.TreeView.Engine
 
         public TreeViewNode()
         {
-            ChildNodes = new TreeViewNodeCollection(this);
+            ChildNodes = new TreeViewNodeCollection();
         }
 
         public object Content
@@ -41,8 +41,6 @@ namespace Syncfusion.TreeView.Engine
             set => Set(ref showExpanderAnimation, value);
         }
 
-        public TreeViewNode ParentNode { get; internal set; }
-
         public TreeViewNodeCollection ChildNodes { get; }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -56,17 +54,6 @@ namespace Syncfusion.TreeView.Engine
 
     public class TreeViewNodeCollection : ObservableCollection<TreeViewNode>
     {
-        readonly TreeViewNode owner;
-
-        internal TreeViewNodeCollection(TreeViewNode owner)
-        {
-            this.owner = owner;
-        }
-
-        protected override void InsertItem(int index, TreeViewNode item)
-        {
-            item.ParentNode = owner;
-            base.InsertItem(index, item);
-        }
+        internal TreeViewNodeCollection() { }
     }
 }
