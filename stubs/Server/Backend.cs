@@ -63,7 +63,13 @@ namespace ZendaRix.Server
             });
 
             // ---- API ----
-            app.MapGet("/api/login", (HttpContext c) => Json(s.Accounts(Q(c, "CodeExtranet"), Q(c, "Pwd"))));
+            app.MapGet("/api/login", (HttpContext c) =>
+            {
+                var accounts = s.Accounts(Q(c, "CodeExtranet"), Q(c, "Pwd"));
+                // A fresh login starts on the login's first account: the site forgets the one chosen before.
+                if (accounts.Count > 0) lock (s) s.Chosen.Remove(Q(c, "CodeExtranet").ToUpperInvariant());
+                return Json(accounts);
+            });
             app.MapGet("/api/login/entite", (HttpContext c) =>
                 Results.Text(s.Users.Any(u => Str(u, "ID") == Q(c, "IdTiers") && Str(u, "Status") == "Actif") ? "true" : "false"));
             app.MapGet("/api/tiers/atc", (HttpContext c) => Q(c, "UserType") switch

@@ -123,8 +123,9 @@ namespace ZendaRix.Tests
             See(p.Screen(), "Connecté : GAEC MARTIN");
             See(Tap(p, "COTATIONS"), "| Betterave ");
             See(Tap(p, "☰ menu"), "GAEC MARTIN Mes informations");
-            Tap(p, "liste :  GAEC MARTIN");
-            See(Tap(p, "M. MARTIN Paul"), "Connecté : MARTIN Paul"); // the login's first account again, as the other tests expect
+            p = Login("AGRI02");
+            See(p.Screen(), "Connecté : MARTIN Paul");
+            See(Tap(p, "☰ menu"), "« M. MARTIN Paul Mes informations »");
         }
 
         // Job 7: web navigation: other site page, outside link, pull to refresh, load time-out with Attendre / Recharger.
