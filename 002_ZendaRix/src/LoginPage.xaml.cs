@@ -424,7 +424,7 @@ namespace ZendaRix
             FileManager.WriteStringWithFileName(FileList.StayConnectedAppliSimple, JsonConvert.SerializeObject(new StayConnectedSimple
             {
                 CodeExtranet = editIdentifiant.Text.TrimEnd(' '),
-                Pwd = editMotDePasse.Text.TrimEnd(' ')
+                Pwd = switchConnexion.IsToggled ? editMotDePasse.Text.TrimEnd(' ') : null
             }));
 
             WebViewPage.isFirstLoading = true;

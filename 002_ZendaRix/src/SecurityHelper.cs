@@ -21,9 +21,10 @@ namespace ZendaRix
 
         public static byte[] Encrypt(string data, string primer)
         {
-            TripleDESCryptoServiceProvider tDESalg = new TripleDESCryptoServiceProvider();
+            using TripleDESCryptoServiceProvider tDESalg = new TripleDESCryptoServiceProvider();
             byte[] key = ConvertStringToByteArray(data);
-            byte[] encrypt = tDESalg.CreateEncryptor(Get24ByteKey(primer), Get8ByteInitializationVector(primer)).TransformFinalBlock(key, 0, key.Length);
+            using ICryptoTransform encryptor = tDESalg.CreateEncryptor(Get24ByteKey(primer), Get8ByteInitializationVector(primer));
+            byte[] encrypt = encryptor.TransformFinalBlock(key, 0, key.Length);
 
             return encrypt;
         }

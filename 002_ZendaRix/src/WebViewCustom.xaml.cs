@@ -205,9 +205,9 @@ namespace ZendaRix
                     }
                     if (IsDownload(e.Url))
                     {
-                        // On iOS a download first resets this view to the active URL and then
-                        // hands the file URL to the system.
-                        webView.Source = activeUrl + "?MobileApp=" + App.CurrentDevice;
+                        // On iOS a download first resets this view to the active URL (with the
+                        // MobileApp marker once) and then hands the file URL to the system.
+                        webView.Source = activeUrl.Contains("MobileApp=") ? activeUrl : activeUrl + (activeUrl.Contains("?") ? "&" : "?") + "MobileApp=" + App.CurrentDevice;
                         Device.OpenUri(new Uri(e.Url));
                         return;
                     }
@@ -354,7 +354,7 @@ namespace ZendaRix
                 // Pop the page and show the result
                 Device.BeginInvokeOnMainThread(() => {
                     MainPage.CloseSpecificPage();
-                    WebViewPage webViewPage = new WebViewPage(true, PCLAppConfig.ConfigurationManager.AppSettings["BackECommercePath_Search"] + "?search=" + result.Text, false, true);
+                    WebViewPage webViewPage = new WebViewPage(true, PCLAppConfig.ConfigurationManager.AppSettings["BackECommercePath_Search"] + "?search=" + Uri.EscapeDataString(result.Text), false, true);
                     MainPage.OpenOtherPage(webViewPage, MasterPage.activePageName);
                 });
             };
@@ -576,6 +576,7 @@ namespace ZendaRix
                     // In the tabbed case the stack expands this layout, and the tab bar sits below
                     // the web area.
                     relativelayout.HeightRequest = 50;
+                    relativelayout.VerticalOptions = LayoutOptions.FillAndExpand;
 
                     stackLayoutFinal.Children.Add(relativelayout);
                     stackLayoutFinal.Children.Add(tabbedMenu);

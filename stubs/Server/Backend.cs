@@ -250,19 +250,22 @@ namespace ZendaRix.Server
                 body.Append(s.PageContent(page.Content, se, c));
                 return Html(page.Title, body.ToString());
             });
-            app.MapGet("/OpenExtranetPDF.aspx", (HttpContext c) =>
+            // A document by its name in the query (OpenExtranetPDF.aspx) or in the path (/docs/NAME.pdf).
+            IResult Document(HttpContext c, string fileName)
             {
                 var logins = s.Accounts(Q(c, "CodeExtranet"), Q(c, "Pwd")).Where(u => Str(u, "Status") == "Actif").ToList();
                 if (logins.Count == 0) return Results.Text("Accès refusé", statusCode: 403);
                 var customer = Q(c, "IdTiers") == "" ? logins[0]
                     : logins.Concat(logins.SelectMany(s.CustomersOf)).FirstOrDefault(u => Str(u, "ID") == Q(c, "IdTiers"));
                 if (customer == null) return Results.Text("Accès refusé à ce tiers", statusCode: 403);
-                var doc = s.Documents.FirstOrDefault(d => d.FileName.Equals(Q(c, "DocumentFileName").Split('/').Last(), StringComparison.OrdinalIgnoreCase));
+                var doc = s.Documents.FirstOrDefault(d => d.FileName.Equals(fileName.Split('/').Last(), StringComparison.OrdinalIgnoreCase));
                 if (doc == null) return Results.Text("Document introuvable", statusCode: 404);
                 var lines = new List<string> { doc.Title, "Document : " + doc.FileName };
                 lines.AddRange(doc.Lines.Select(l => Regex.Replace(l, @"\{(\w+)\}", m => m.Groups[1].Value == "Date" ? DateTime.Today.ToString("dd/MM/yyyy") : Str(customer, m.Groups[1].Value))));
                 return Results.Bytes(Pdf(lines), "application/pdf");
-            });
+            }
+            app.MapGet("/OpenExtranetPDF.aspx", (HttpContext c) => Document(c, Q(c, "DocumentFileName")));
+            app.MapGet("/docs/{name}.pdf", (HttpContext c, string name) => Document(c, name + ".pdf"));
             app.MapGet("/docs/tarifs.xls", () => Results.File(Encoding.UTF8.GetBytes("Code barre\tArticle\tConditionnement\tPrix\n" +
                 string.Concat(s.Products.Select(p => $"{p.Code_Barre}\t{p.Title}\t{p.Conditionnement}\t{p.Prix}\n"))), "application/vnd.ms-excel", "tarifs.xls"));
             app.MapGet("/images/{file}", (string file) =>

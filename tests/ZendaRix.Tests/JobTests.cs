@@ -62,6 +62,7 @@ namespace ZendaRix.Tests
             Tap(p, "interrupteur : oui");
             See(Tap(p, "CONNEXION"), "Connecté : ROUSSEL Marc");
             Assert.Null(FileOf(p, "StayConnectedAppli"));
+            Assert.DoesNotContain("atc01", FileOf(p, "StayConnectedAppliSimple"));
             See(Tap(p, "☰ menu"), "MAGNESA");
         }
 
@@ -157,6 +158,10 @@ namespace ZendaRix.Tests
             Assert.StartsWith("%PDF", File.ReadAllText(file));
             See(Tap(p, "download_print"), "(imprimé : releve)");
             See(Tap(p, "Retour"), "WebViewPage « ACCUEIL »");
+            See(p.Do($"link {Site}/docs/releve.pdf"), "PdfPage", "Client : DUPONT Jean (C1001)");
+            Tap(p, "Retour");
+            p.Do("network off");
+            NotSee(See(Tap(p, "lien « Relevé de compte (PDF) »"), "-- alerte : Erreur --"), "L'application a rencontré une erreur");
         }
 
         // Job 9: barcodes: camera permission, product scan (quantity by pack, no typing) into a quick order, generic scanner into a search.
@@ -245,6 +250,8 @@ namespace ZendaRix.Tests
             Tap(p, "ENVOYER");
             Assert.Equal("all", (string)Pushed("Dev " + id)["topic"]);
             Assert.Contains(Api("/api/notifications/histo?IdTiers=1001").AsArray(), n => (string)n["Titre"] == "Dev " + id);
+            p.Do("network off");
+            See(Tap(p, "ENVOYER"), "-- alerte : Erreur SendTemplateNotificationAsync --");
         }
 
         // Job 12: developer menu: URL display kept across starts, open another app (store, then launched); "dev" topic.

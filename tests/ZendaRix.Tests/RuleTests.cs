@@ -220,7 +220,7 @@ namespace ZendaRix.Tests
             Assert.Equal("null", File.ReadAllText(Path.Combine(dir, "StayConnectedAppli")));
         }
 
-        // SendNotificationTC_Page checks: missing fields, no customer selected, the two recipient boxes act as a pair.
+        // SendNotificationTC_Page checks: missing fields, no customer selected, the two recipient boxes act as a pair, a failed send (to some, to all) is not shown as sent.
         [Fact]
         public void SendNotificationChecks()
         {
@@ -234,6 +234,14 @@ namespace ZendaRix.Tests
             See(Tap(p, "SUIVANT"), "0 agriculteur sélectionné");
             See(Tap(p, "ENVOYER"), "-- alerte : Aucune sélection --");
             Tap(p, "Ok");
+            Tap(p, "DUPONT Jean C1001");
+            p.Do("network off");
+            See(Tap(p, "ENVOYER"), "-- alerte : Erreur SendNotificationV2 --");
+            NotSee(Tap(p, "Ok"), "Notification envoyée");
+            Tap(p, "fleche_left");
+            Tap(p, "Tous les utilisateurs");
+            See(Tap(p, "ENVOYER"), "-- alerte : Erreur SendNotificationV2 --");
+            NotSee(Tap(p, "Ok"), "Notification envoyée");
         }
     }
 }

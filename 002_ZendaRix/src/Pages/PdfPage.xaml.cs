@@ -71,28 +71,36 @@ namespace ZendaRix.Pages
 
             Device.BeginInvokeOnMainThread(async () =>
             {
-                var streamPdf = await DownloadPdfStream(urlPdf);
-                Content = GetContentLayout(streamPdf);
+                try
+                {
+                    var streamPdf = await DownloadPdfStream(urlPdf);
+                    Content = GetContentLayout(streamPdf);
+                }
+                catch (Exception)
+                {
+                    await DisplayAlert("Erreur", "Votre connexion ne permet pas l'accès à ce service.", "Ok");
+                }
             });
 
         }
         private async Task<Stream> DownloadPdfStream(string URL)
         {
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
+            string separator = URL.Contains("?") ? "&" : "?";
             if(LoginPage.userType == UserType.ATC || LoginPage.userType == UserType.Administratifs)
             {
                 if (MasterPage.userEnTantQueSelected != null)
                 {
-                    URL = URL + "&IdTiers=" + MasterPage.userEnTantQueSelected.ID;
+                    URL = URL + separator + "IdTiers=" + MasterPage.userEnTantQueSelected.ID;
                 }
                 else
                 {
-                    URL = URL + "&IdTiers=" + LoginPage.userLogin.ID;
+                    URL = URL + separator + "IdTiers=" + LoginPage.userLogin.ID;
                 }
             }
             else
             {
-                URL = URL + "&IdTiers=" + LoginPage.userLogin.ID;
+                URL = URL + separator + "IdTiers=" + LoginPage.userLogin.ID;
             }
                         
             URL = URL + "&CodeExtranet=" + HttpUtility.UrlEncode(WebViewLogin.scsCodeExtranet);
@@ -103,6 +111,7 @@ namespace ZendaRix.Pages
             {
                 response = await httpClient.GetAsync(response.Headers.Location.AbsoluteUri);
             }
+            response.EnsureSuccessStatusCode();
             var stream = await response.Content.ReadAsStreamAsync();
             return stream;
         }

@@ -25,9 +25,9 @@ namespace ZendaRix.Pages
         /// </summary>
         private async void OnSendNotificationButtonClicked(object sender, EventArgs e)
         {
-            // Only null is rejected. An entry that was typed in and then cleared holds an empty
-            // string, which passes this check and is sent.
-            if (this.editTitle.Text == null || this.editContent.Text == null)
+            // An entry that was typed in and then cleared holds an empty string, which is missing
+            // too.
+            if (string.IsNullOrEmpty(this.editTitle.Text) || string.IsNullOrEmpty(this.editContent.Text))
             {
                 await DisplayAlert("Erreur de saisie", "Champ(s) Manquant(s)", "Ok");
                 return;
@@ -36,7 +36,14 @@ namespace ZendaRix.Pages
             {
                 // A new GUID is generated on each click, so every send gets its own notification
                 // id. The "all" target addresses every app user.
-                NotificationManager.SendTemplateNotificationAsync(Guid.NewGuid().ToString(), this.editTitle.Text, this.editContent.Text, "all");
+                try
+                {
+                    await NotificationManager.SendTemplateNotificationAsync(Guid.NewGuid().ToString(), this.editTitle.Text, this.editContent.Text, "all");
+                }
+                catch (Exception e2)
+                {
+                    await DisplayAlert("Erreur SendTemplateNotificationAsync", e2.Message, "Ok");
+                }
             }
         }
     }

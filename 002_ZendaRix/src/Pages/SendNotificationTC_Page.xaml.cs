@@ -138,12 +138,12 @@ namespace ZendaRix.Pages
 
 
         /// <summary>
-        /// Both fields must be non-null. An empty string left after the user clears a field still
-        /// passes this check.
+        /// Both fields must be filled. An empty string left after the user clears a field is
+        /// missing too.
         /// </summary>
         async void OnSendNotificationButtonClicked(object sender, EventArgs e)
         {
-            if (editTitle.Text == null || editContent.Text == null)
+            if (string.IsNullOrEmpty(editTitle.Text) || string.IsNullOrEmpty(editContent.Text))
             {
                 await DisplayAlert("Erreur de saisie", "Champ(s) Manquant(s)", "Ok");
                 return;
@@ -175,6 +175,7 @@ namespace ZendaRix.Pages
                 catch (Exception e2)
                 {
                     await DisplayAlert("Erreur SendNotificationV2", e2.Message + " " + e2.StackTrace, "Ok");
+                    return;
                 }
 
 
@@ -334,6 +335,7 @@ namespace ZendaRix.Pages
                         catch (Exception e2)
                         {
                             await DisplayAlert("Erreur SendNotificationV2", e2.Message + " " + e2.StackTrace, "Ok");
+                            return;
                         }
                         await DisplayAlert("Notification", "Notification envoyée à :\n" + tmpList, "Ok");
                     }

@@ -14,13 +14,13 @@ namespace ZendaRix.Object.Notification
     {
         public static List<HistoNotif> HistoNotifs = null;
 
-        /** Recharge l'historique du tiers (liste vide si le site ne répond pas) */
+        /** Recharge l'historique du tiers (liste vide si le site ne répond pas ou ne renvoie rien) */
         public static void RefreshHistoNotifs(string userId)
         {
             try
             {
                 var json = ApiClient.Send(HttpMethod.Get, ApiClient.GetUrl("UrlApiHistoNotifications", "&IdTiers=" + Uri.EscapeDataString(userId)));
-                HistoNotifs = JsonConvert.DeserializeObject<List<HistoNotif>>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+                HistoNotifs = JsonConvert.DeserializeObject<List<HistoNotif>>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) ?? new List<HistoNotif>();
             }
             catch (Exception)
             {
