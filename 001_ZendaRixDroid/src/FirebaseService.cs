@@ -46,9 +46,10 @@ namespace ZendaRix.Droid
             }
             else
             {
-                var values = message.Data.Values.ToList();
+                message.Data.TryGetValue("title", out var title);
+                message.Data.TryGetValue("body", out var body);
 
-                SendLocalNotification(values[0], values[1], page_name, page_url);
+                SendLocalNotification(title, body, page_name, page_url);
             }
         }
 

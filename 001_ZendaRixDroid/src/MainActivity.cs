@@ -44,7 +44,7 @@ namespace ZendaRix.Droid
 
             if (!IsPlayServiceAvailable())
             {
-                throw new Exception("This device does not have Google Play Services and cannot receive push notifications.");
+                Console.WriteLine("This device does not have Google Play Services and cannot receive push notifications.");
             }
 
             #region GestionNotif

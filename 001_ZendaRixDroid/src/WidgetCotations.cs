@@ -39,7 +39,7 @@ namespace ZendaRix.Droid
             for (var appWidgetIdIndex = 0; appWidgetIdIndex < lengthAppWidgetIds; appWidgetIdIndex++)
             {
                 RemoteViews updateViews = updateWidgetListView(context, appWidgetIds[appWidgetIdIndex], datas);
-                appWidgetManager.UpdateAppWidget(appWidgetIds[appWidgetIdIndex], updateViews);
+                appWidgetManager.PartiallyUpdateAppWidget(appWidgetIds[appWidgetIdIndex], updateViews);
             }
         }
 

@@ -205,13 +205,14 @@ namespace AndroidX.Core.App
 
 namespace Android.Gms.Common
 {
-    public static class ConnectionResult { public const int Success = 0; }
+    public static class ConnectionResult { public const int Success = 0; public const int ServiceMissing = 1; }
 
     public class GoogleApiAvailability : Java.Lang.Object
     {
         public static GoogleApiAvailability Instance { get; } = new GoogleApiAvailability();
-        /// <summary>Play services are present on this phone.</summary>
-        public int IsGooglePlayServicesAvailable(Context context) => ConnectionResult.Success;
+        /// <summary>Play services' state on this phone: present, unless a test takes them away.</summary>
+        public int Status { get; set; } = ConnectionResult.Success;
+        public int IsGooglePlayServicesAvailable(Context context) => Status;
         public bool IsUserResolvableError(int errorCode) => false;
     }
 }

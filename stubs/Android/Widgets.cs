@@ -273,14 +273,19 @@ namespace Android.Appwidget
             foreach (var id in GetAppWidgetIds(provider)) UpdateAppWidget(id, views);
         }
 
-        /// <summary>Same layout: the actions are applied again onto the views shown; another layout: inflated anew.</summary>
+        /// <summary>A full update: the views given are the widget's whole description, kept by the host, so inflated anew.</summary>
         public void UpdateAppWidget(int appWidgetId, RemoteViews views)
         {
             if (!Widgets.TryGetValue(appWidgetId, out var widget)) return;
-            var view = widget.View;
-            if (view == null || view.LayoutId != views.LayoutId) view = HostView.Inflate(views.LayoutId);
+            var view = HostView.Inflate(views.LayoutId);
             view.Apply(views);
             Widgets[appWidgetId] = (widget.Provider, view);
+        }
+
+        /// <summary>An incremental update: the actions are applied onto the views shown.</summary>
+        public void PartiallyUpdateAppWidget(int appWidgetId, RemoteViews views)
+        {
+            if (Widgets.TryGetValue(appWidgetId, out var widget) && widget.View != null) widget.View.Apply(views);
         }
     }
 

@@ -168,7 +168,7 @@ namespace ZendaRix.Server
             app.MapGet("/api/widgets/meteo", (HttpContext c) =>
             {
                 if (!double.TryParse(Q(c, "lat"), NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
-                    || !double.TryParse(Q(c, "lon"), NumberStyles.Float, CultureInfo.InvariantCulture, out var lon))
+                    || !double.TryParse(Q(c, "lon"), NumberStyles.Float, CultureInfo.InvariantCulture, out var lon) || Math.Abs(lat) > 90 || Math.Abs(lon) > 180)
                     return Bad("lat et lon attendus (ex. 49.25)");
                 var commune = s.Communes.Where(x => s.Meteo.ContainsKey(x.CodeInsee))
                     .OrderBy(x => Math.Pow(x.Lat - lat, 2) + Math.Pow((x.Lon - lon) * Math.Cos(lat * Math.PI / 180), 2)).First();

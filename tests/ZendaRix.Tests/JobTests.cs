@@ -19,6 +19,9 @@ namespace ZendaRix.Tests
             See(Start(dir).Screen(), "WebViewPage « ACCUEIL »", "Connecté : DUPONT Jean");
             File.WriteAllText(Path.Combine(dir, "DateLogout"), ((long)TimeSpan.FromTicks(DateTime.Now.AddDays(-31).Ticks).TotalMilliseconds).ToString());
             See(Start(dir).Screen(), "LoginPage", "-- alerte : Session expirée --");
+            Android.Gms.Common.GoogleApiAvailability.Instance.Status = Android.Gms.Common.ConnectionResult.ServiceMissing;
+            try { NotSee(See(Start().Screen(), "LoginPage"), "L'application a rencontré une erreur"); }
+            finally { Android.Gms.Common.GoogleApiAvailability.Instance.Status = Android.Gms.Common.ConnectionResult.Success; }
         }
 
         // Job 2: login offline fails; with several accounts: welcome layout, duplicates by name dropped, files saved, web session, main screen.
@@ -283,6 +286,7 @@ namespace ZendaRix.Tests
                 "Message push reçu", "• Gel : Alerte gel");
             See(p.Do("notification"), "WebViewPage « MES DOCUMENTS »", "titre : Mes documents");
             See(p.Do("push topic=all title=Info body=Tous"), "Message push reçu");
+            NotSee(See(p.Do("push topic=1001 action_page_name=COTATIONS"), "Message push reçu"), "• COTATIONS", "L'application a rencontré une erreur");
             Menu(p, "Déconnexion");
             See(p.Do("push topic=1001 title=Gel body=Encore"), "sujet « 1001 » non abonné");
         }
@@ -323,6 +327,9 @@ namespace ZendaRix.Tests
                 "textLigne2ColonnePrevision1: " + char.ToUpper(d1[0]) + d1.Substring(1), $"textLigneMaxColonnePrevision2: {R(days[2], "TemperatureMax")}°C",
                 $"lv_meteo_days: {days.Count} ligne(s)", "- Aujourd'hui | ", "- Demain | ");
             Assert.Matches(@"text_vent: [NESO]{1,3}, ", s);
+            Android.OS.PhoneOS.Invoke(() => CultureInfo.CurrentCulture = new CultureInfo("de-DE"));
+            See(p.Do("widget meteo"), "text_banner_meteo: Reims", $"text_temperature_max_meteo: {R(days[0], "TemperatureMax")}°C");
+            Android.OS.PhoneOS.Invoke(() => CultureInfo.CurrentCulture = Android.OS.PhoneOS.Locale);
             p.Do("network off");
             See(p.Do("widget meteo tap refresh_button_meteo"), "text_banner_meteo: Reims", "lv_meteo_days");
             p.Do("network on");

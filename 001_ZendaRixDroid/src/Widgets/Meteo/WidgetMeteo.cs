@@ -275,11 +275,11 @@ namespace ZendaRix.Droid.Widgets.Meteo
                     double lon;
                     try
                     {
-                        // Parsing uses the current culture. When that fails because the culture
-                        // uses a decimal comma, the retry swaps '.' for ','. For example, "45.76"
-                        // becomes "45,76".
-                        lat = double.Parse(GeoPointLat);
-                        lon = double.Parse(GeoPointLon);
+                        // Parsing uses the invariant culture, whose decimal separator is the
+                        // point of "45.76". When that fails, the retry swaps '.' for ',' in the
+                        // current culture. For example, "45.76" becomes "45,76".
+                        lat = double.Parse(GeoPointLat, System.Globalization.CultureInfo.InvariantCulture);
+                        lon = double.Parse(GeoPointLon, System.Globalization.CultureInfo.InvariantCulture);
 
                     }
 
