@@ -88,7 +88,7 @@ namespace ZendaRix.Droid
 
         private String SetTextViewText(RemoteViews widgetView, Dictionary<String, String> configs)
         {
-            String json = FileManager.ReadStringWithFileName(ZendaRix.Object.File.FileList.USER);
+            String json = FileManager.ReadStringWithFileName(ZendaRix.Object.File.FileList.StayConnectedAppli);
 
             UserObject user;
             if (json != null)

@@ -37,7 +37,7 @@ namespace ZendaRix
         public string Ville { get; set; }
         public string Code_Siret { get; set; }
 
-        public string Code_stringracom { get; set; }
+        public string Code_Intracom { get; set; }
 
         public string Telephone { get; set; }
         public string IdTelephone { get; set; }
@@ -101,7 +101,7 @@ namespace ZendaRix
                 + "\nCode_Postal: " + IsEmptySpace(Code_Postal)
                 + "\nVille: " + IsEmptySpace(Ville)
                 + "\nCode_Siret: " + IsEmptySpace(Code_Siret)
-                + "\nCode_stringracom: " + IsEmptySpace(Code_stringracom)
+                + "\nCode_Intracom: " + IsEmptySpace(Code_Intracom)
                 + "\nTelephone: " + IsEmptySpace(Telephone)
                 + "\nIdTelephone: " + IsEmptySpace(IdTelephone)
                 + "\nFax: " + IsEmptySpace(Fax)

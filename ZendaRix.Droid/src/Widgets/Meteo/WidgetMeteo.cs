@@ -182,7 +182,7 @@ namespace ZendaRix.Droid.Widgets.Meteo
         {
             string json;
             //Recupération des préférences
-            json = FileManager.ReadStringWithFileName(FileList.CommuniteUser);
+            json = FileManager.ReadStringWithFileName(FileList.StayConnectedAppli);
             string lieuId = string.Empty;
 
             // The user file holds the INSEE municipality code used to find the location. Without

@@ -4,8 +4,6 @@ namespace ZendaRix.Object.File
     {
         /** Utilisateur connecté (UserObject en JSON), lu aussi par les widgets */
         public const string StayConnectedAppli = "StayConnectedAppli";
-        public const string USER = StayConnectedAppli;
-        public const string CommuniteUser = StayConnectedAppli;
 
         public const string StayConnectedAppliMultiUsers = "StayConnectedAppliMultiUsers";
         public const string StayConnectedAppliSimple = "StayConnectedAppliSimple";
