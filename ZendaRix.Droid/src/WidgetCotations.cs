@@ -31,8 +31,7 @@ namespace ZendaRix.Droid
                 return;
 
             ComponentName thisWidget = new ComponentName(context, Java.Lang.Class.FromType(typeof(WidgetCotations)).Name);
-            var taskGetDataList = BuildRemoteViews(context, appWidgetIds);
-            Tuple<RemoteViews, String> tupleWidgetViews = taskGetDataList;
+            Tuple<RemoteViews, String> tupleWidgetViews = BuildRemoteViews(context, appWidgetIds);
             appWidgetManager.UpdateAppWidget(thisWidget, tupleWidgetViews.Item1);
             int lengthAppWidgetIds = appWidgetIds.Length;
             var datas = tupleWidgetViews.Item2;

@@ -2,7 +2,6 @@ using ZendaRix.Object.CrossLatestVersionMivarel;
 using ZendaRix.Object.File;
 using ZendaRix.Object.Notification;
 using ZendaRix.Pages;
-using ColorAppli = ZendaRix.ColorAppli;
 using PCLAppConfig;
 using System;
 using System.Collections.Generic;
@@ -106,9 +105,9 @@ namespace ZendaRix
             // Assumes the notification item is the last toolbar item declared in the XAML; with no
             // toolbar items Last() throws.
             if (isExist)
-                ((MenuItem)mainPage.ToolbarItems.Last()).IconImageSource = "IconNotifTopExist";
+                mainPage.ToolbarItems.Last().IconImageSource = "IconNotifTopExist";
             else
-                ((MenuItem)mainPage.ToolbarItems.Last()).IconImageSource = "IconNotifTop";
+                mainPage.ToolbarItems.Last().IconImageSource = "IconNotifTop";
         }
 
         private void OnAppearing(object sender, EventArgs e)

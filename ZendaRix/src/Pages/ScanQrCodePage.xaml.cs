@@ -275,16 +275,14 @@ namespace ZendaRix.Pages
 
         private void deleteRow_Clicked (object sender, EventArgs e)
         {
-            object snd = sender;
-
             string id;
             // On Android the delete control is an Image whose first gesture recognizer carries the
             // ID. On iOS it is a Button. Any other platform gets an empty ID, which matches no
             // row.
             if (Device.RuntimePlatform == Device.Android)
-                id = ((TapGestureRecognizer)((Image) snd).GestureRecognizers[0]).CommandParameter.ToString();
+                id = ((TapGestureRecognizer)((Image) sender).GestureRecognizers[0]).CommandParameter.ToString();
             else if (Device.RuntimePlatform == Device.iOS)
-                id = ((Button)snd).CommandParameter.ToString();
+                id = ((Button)sender).CommandParameter.ToString();
             else
                 id = "";
 

@@ -131,7 +131,7 @@ namespace ZendaRix.Droid.Widgets.Meteo
 
             var views = BuildRemoteViews(context, appWidgetIds);
 
-            // The day list goes to WidgetMeteoService (as WidgetCotations does), on the views already filled.
+            // The day list goes to WidgetMeteoService, which gives the rows of lv_meteo_days.
             var serviceIntent = new Intent(context, typeof(WidgetMeteoService));
             serviceIntent.PutExtra("dataMeteo", JsonConvert.SerializeObject(views.Item2));
             serviceIntent.SetData(Android.Net.Uri.Parse(serviceIntent.ToUri(IntentUriType.AndroidAppScheme)));
